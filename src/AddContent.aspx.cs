@@ -272,7 +272,7 @@ public partial class manage_Mobile_AddContent : CustomerPageAction
         context.Response.ContentType = "text/plain";
         string b64Str = context.Request["data"];
         Image pic = Base64ToImage(b64Str);
-        string savePath = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "UploadFiles\\Camera\\";
+        string savePath = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "UploadFiles/Camera/";
         string relativelyPath = "/UploadFiles/Camera/";
         DirectoryInfo dir = new DirectoryInfo(savePath);
         if (!dir.Exists)
