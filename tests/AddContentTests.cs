@@ -36,7 +36,7 @@ public class Site : IDisposable
                 new HttpClient().GetAsync(Url).Result.EnsureSuccessStatusCode();
                 return;
             }
-            catch (AggregateException)
+            catch (Exception)
             {
                 Thread.Sleep(500);
             }
