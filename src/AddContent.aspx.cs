@@ -58,7 +58,7 @@ public partial class manage_Mobile_AddContent : CustomerPageAction
                 Response.End();
                 return;
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException))
             {
                 Response.ContentType = "text/plain";
                 Response.Write(ex.Message);
@@ -289,14 +289,15 @@ public partial class manage_Mobile_AddContent : CustomerPageAction
             now.Second.ToString() +
             Convert.ToString(random.Next(99) * 97 + 100);
         string fullName = fileName + ".jpg";
-        pic.Save(savePath + fullName, ImageFormat.Png);
+        pic.Save(savePath + fullName, ImageFormat.Jpeg);
+        pic.Dispose();
 
         PicTure pt = new PicTure();
         System.Guid id = new Guid("b45b9eec-6e88-4e54-a6c4-73374be87496");
         pt.PicCategID = id;
         pt.PicUrl = relativelyPath + fullName;
         pt.PicUpTime = DateTime.Now;
-        pt.PicSize = DataConverter.CLng(pic.Size.ToString());
+        pt.PicSize = (int)new FileInfo(savePath + fullName).Length;
         if (Session["picList"] != null)
         {
             picList = (List<PicTure>)Session["picList"];

@@ -145,15 +145,15 @@ public class AddContentTests : IClassFixture<Site>
     {
         string url = Post(Site.Url, "type", "image", "data", Png);
         Assert.Matches("^/UploadFiles/Camera/\\d+\\.jpg$", url);
-        Assert.Equal(Convert.FromBase64String(Png)[..8], http.GetByteArrayAsync(Site.Host + url).Result[..8]);
+        Assert.Equal(new byte[] { 0xFF, 0xD8 }, http.GetByteArrayAsync(Site.Host + url).Result[..2]);
     }
 
     [Fact]
     public void SavePicturesInsertsTheSessionList()
     {
         string url = Post(Site.Url, "type", "image", "data", Png);
-        Assert.StartsWith("添加成功", Post(Site.Url, "type", "imageS"));
-        Assert.Equal("1", site.Sql("SELECT COUNT(*) FROM PicTure WHERE PicSize = 0 AND PicUrl = '" + url + "'"));
+        Assert.Equal("添加成功", Post(Site.Url, "type", "imageS"));
+        Assert.Equal("1", site.Sql("SELECT COUNT(*) FROM PicTure WHERE PicSize > 0 AND PicUrl = '" + url + "'"));
     }
 
     [Fact]
