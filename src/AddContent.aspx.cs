@@ -119,8 +119,8 @@ public partial class manage_Mobile_AddContent : CustomerPageAction
                     DataRow r = table.NewRow();
                     r[0] = dr["FieldName"].ToString();
                     r[1] = "DoubleDateType";
-                    DateTime d1 = DataConverter.CDate(this.Page.Request.Form["txt" + dr["FieldName"].ToString()]);
-                    DateTime d2 = DataConverter.CDate(this.Page.Request.Form["txt_" + dr["FieldName"].ToString()]);
+                    DateTime d1 = DataConverter.CDate(Request.Form["txt" + dr["FieldName"].ToString()]);
+                    DateTime d2 = DataConverter.CDate(Request.Form["txt_" + dr["FieldName"].ToString()]);
                     r[2] = d1.ToShortDateString() + "|" + d2.ToShortDateString();
                     table.Rows.Add(r);
                 }
@@ -134,7 +134,7 @@ public partial class manage_Mobile_AddContent : CustomerPageAction
                         DataRow rr = table.NewRow();
                         rr[0] = saveFile;
                         rr[1] = "FileSize";
-                        rr[2] = this.Page.Request.Form["txt_" + saveFile];
+                        rr[2] = Request.Form["txt_" + saveFile];
                         table.Rows.Add(rr);
                     }
                 }
@@ -165,7 +165,7 @@ public partial class manage_Mobile_AddContent : CustomerPageAction
         mcd.SpecialID = "";
         mcd.PdfLink = "";
         mcd.UpDateType = 1;
-        mcd.UpDateTime = System.DateTime.Now;
+        mcd.UpDateTime = DateTime.Now;
         mcd.ParentTree = GetParentTree(nodeid);
 
         DataRow r1 = table.NewRow();
@@ -209,7 +209,7 @@ public partial class manage_Mobile_AddContent : CustomerPageAction
         mcd.SpecialID = "";
         mcd.PdfLink = "";
         mcd.UpDateType = 1;
-        mcd.UpDateTime = System.DateTime.Now;
+        mcd.UpDateTime = DateTime.Now;
         mcd.ParentTree = GetParentTree(NodeID);
 
         DataRow r1 = table.NewRow();
@@ -244,12 +244,12 @@ public partial class manage_Mobile_AddContent : CustomerPageAction
         }
         if (returnnodelist != "")
         {
-            if (ZoomLa.Common.BaseClass.Left(returnnodelist, 1) != ",")
+            if (BaseClass.Left(returnnodelist, 1) != ",")
             {
 
                 returnnodelist = "," + returnnodelist;
             }
-            if (ZoomLa.Common.BaseClass.Right(returnnodelist, 1) != ",")
+            if (BaseClass.Right(returnnodelist, 1) != ",")
             {
 
                 returnnodelist = returnnodelist + ",";
