@@ -93,9 +93,7 @@ public partial class manage_Mobile_AddContent : CustomerPageAction
                 int modelid;
                 int.TryParse(Request.Form["modelid"], out modelid);
 
-                int result = AddContent(title, content, nodeid, modelid);
-
-                Response.Write(result);
+                Response.Write(AddContent(title, content, nodeid, modelid));
             }
             catch
             {
@@ -106,7 +104,7 @@ public partial class manage_Mobile_AddContent : CustomerPageAction
         }
         else if (!String.IsNullOrEmpty(Request.QueryString["NodeID"]) && !String.IsNullOrEmpty(Request.QueryString["ModelID"]))
         {
-            ModelID = DataConverter.CLng(Request.QueryString["ModelID"].ToString());
+            ModelID = DataConverter.CLng(Request.QueryString["ModelID"]);
             NodeID = DataConverter.CLng(Request.QueryString["NodeID"]);
             DataTable tb = bfield.GetModelFieldList(ModelID).Tables[0];
             nodeInfo = bll.GetNode(NodeID.ToString());
@@ -223,8 +221,7 @@ public partial class manage_Mobile_AddContent : CustomerPageAction
         r2[1] = "TextType";
         r2[2] = inputer;
         table.Rows.Add(r2);
-        int result = bll.AddContent(table, mcd);
-        Info.Value = result.ToString();
+        Info.Value = bll.AddContent(table, mcd).ToString();
         txtTitle.Text = "";
         txt_Content.Text = "";
 
@@ -263,8 +260,7 @@ public partial class manage_Mobile_AddContent : CustomerPageAction
         byte[] imageBytes = Convert.FromBase64String(base64String);
         MemoryStream stream = new MemoryStream(imageBytes, 0, imageBytes.Length);
         stream.Write(imageBytes, 0, imageBytes.Length);
-        Image image = Image.FromStream(stream, true);
-        return image;
+        return Image.FromStream(stream, true);
     }
 
     protected string PictureManage(HttpContext context)
@@ -293,8 +289,7 @@ public partial class manage_Mobile_AddContent : CustomerPageAction
         pic.Dispose();
 
         PicTure pt = new PicTure();
-        System.Guid id = new Guid("b45b9eec-6e88-4e54-a6c4-73374be87496");
-        pt.PicCategID = id;
+        pt.PicCategID = new Guid("b45b9eec-6e88-4e54-a6c4-73374be87496");
         pt.PicUrl = relativelyPath + fullName;
         pt.PicUpTime = DateTime.Now;
         pt.PicSize = (int)new FileInfo(savePath + fullName).Length;
